@@ -44,8 +44,8 @@ public class Main : Script
 
 	private bool menuOpened;
 	
-	private Color timerSettings;
-	private Color gametypeSettings;
+	private Color timerSettings = Color.Red;
+	private Color gametypeSettings = Color.White;
 	private string currentMenuItem = "GameType";
 	private string currentGameMode = "Time";
 	private int squareNum = 0;
@@ -72,6 +72,7 @@ public class Main : Script
 	private int killcount = 0;
 	private Functions functions = new Functions();
 	private bool inRampage = false;
+	private bool inTillYouDie = false;
 	private bool healthIsBeingAdded = false;
 	private bool canSpawn = false;
 	
@@ -181,7 +182,7 @@ public class Main : Script
 	/// the left.
 	/// </summary>
 	public void drawText(object sender, GraphicsEventArgs e) {
-	if(inRampage || Time.gamemodeTime) {
+	if(inRampage || Time.gamemodeTime || inTillYouDie) {
 		e.Graphics.DrawRectangle(x, y, 170, 50, Color.FromArgb(65, Color.Black));
 		e.Graphics.DrawRectangle(fadingX[0], y2, 5, 50, Color.FromArgb(55, Color.Black));
 		
@@ -250,8 +251,12 @@ e.Graphics.DrawRectangle(Game.Resolution.Width/2, Game.Resolution.Height/2, 400,
 		Ped[] enemies = World.GetAllPeds(new Model("M_M_ENFORCER")); 
 		
 		// Rage is dropped whenever the timed mode is not running.
-		if((inRage && !inRampage) && (!inRampage || !Time.gamemodeTime))
+		if((inRage && !inRampage) && (!inRampage || !Time.gamemodeTime)) {
 			inRage = false;
+			Game.TimeScale = 1f;
+			Player.Character.MaxHealth = 100;
+			Player.Character.Health = 100;
+		}
 		// A rage point is spent for every second raging and regained for every second not raging,
 		// capped at 15.
 		if(inRage)
@@ -291,7 +296,7 @@ e.Graphics.DrawRectangle(Game.Resolution.Width/2, Game.Resolution.Height/2, 400,
 			
 		}
 		
-		// Dying ends either mode; the report then waits for Return.
+		// Dying ends any mode; the report then waits for Return.
 		if(Player.Character.isDead) {
 			if(inRampage) {
 				this.inRampage = false;
@@ -303,11 +308,16 @@ e.Graphics.DrawRectangle(Game.Resolution.Width/2, Game.Resolution.Height/2, 400,
 				this.functions.EndRampage(killcount, enemies);
 				this.showReport = true;
 			}
+			if(inTillYouDie) {
+				inTillYouDie = false;
+				this.functions.EndRampage(killcount, enemies);
+				this.showReport = true;
+			}
 			
 		}
 			
 		
-		if(inRampage || Time.gamemodeTime) {	
+		if(inRampage || Time.gamemodeTime || inTillYouDie) {	
 			// Ammo is refilled every tick and the drawn weapon is forced back, so the player keeps
 			// the one chosen weapon.
 			Player.Character.Weapons.FromType(weapon).Ammo = 500;
@@ -423,10 +433,11 @@ e.Graphics.DrawRectangle(Game.Resolution.Width/2, Game.Resolution.Height/2, 400,
 
 		}
 		
-		// Closing the report clears kills so the next game starts from zero.
+		// Closing the report clears kills and raging time so the next game starts from zero.
 		if(showReport)
 			if(e.Key == Keys.Return) {
 				killcount = 0;
+				timeSpentInRage = 0;
 				this.showReport = false;
 				seconds = 59;
 			}
@@ -459,8 +470,8 @@ e.Graphics.DrawRectangle(Game.Resolution.Width/2, Game.Resolution.Height/2, 400,
 			
 		}
 		
-		// Return starts the selected mode and closes the menu; "TillYouDie" has no branch here, so
-		// Return only leaves the menu open.
+		// Return starts the selected mode and closes the menu; "TillYouDie" has no clock, so its time
+		// line is left empty.
 		if(menuOpened && e.Key == Keys.Return) {
 			if(currentGameMode == "Survival") {
 				Time.time = 20;
@@ -474,6 +485,13 @@ e.Graphics.DrawRectangle(Game.Resolution.Width/2, Game.Resolution.Height/2, 400,
 				seconds = 59;
 				functions.startingSettings(randomWeapon, ref weapon);
 				inRampage = true;
+				menuOpened = false;
+			}
+			
+			if(currentGameMode == "TillYouDie") {
+				timerToShow = "";
+				functions.startingSettings(randomWeapon, ref weapon);
+				inTillYouDie = true;
 				menuOpened = false;
 			}
 				
