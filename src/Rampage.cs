@@ -250,7 +250,7 @@ e.Graphics.DrawRectangle(Game.Resolution.Width/2, Game.Resolution.Height/2, 400,
 		// did not spawn.
 		Ped[] enemies = World.GetAllPeds(new Model("M_M_ENFORCER")); 
 		
-		// Rage is dropped whenever the timed mode is not running.
+		// Rage is dropped, with normal speed and health back, whenever the timed mode is not running.
 		if((inRage && !inRampage) && (!inRampage || !Time.gamemodeTime)) {
 			inRage = false;
 			Game.TimeScale = 1f;
