@@ -161,6 +161,7 @@ public class Main : Script
 		seconds = 59;
 		secondTimer = new Timer(1000);
 		minutes = Settings.GetValueInteger("minutes", "TIMER", 2 );
+		gameDuration = minutes;
 		
 		// Script tick interval; game logic runs on firstTick at one second, so the clock and rage
 		// change once per second.
@@ -284,7 +285,7 @@ e.Graphics.DrawRectangle(Game.Resolution.Width/2, Game.Resolution.Height/2, 400,
 			
 			if(seconds <= 0) {
 				gameDuration --;
-				seconds = 58;
+				seconds = 60;
 			}
 		}
 		
@@ -301,6 +302,7 @@ e.Graphics.DrawRectangle(Game.Resolution.Width/2, Game.Resolution.Height/2, 400,
 			if(inRampage) {
 				this.inRampage = false;
 				this.functions.EndRampage(killcount, enemies);
+				gameDuration = minutes;
 			this.showReport = true;
 			}
 			if(Time.gamemodeTime) {
@@ -377,7 +379,8 @@ e.Graphics.DrawRectangle(Game.Resolution.Width/2, Game.Resolution.Height/2, 400,
 		if(gameDuration <= 0 && seconds <= 1 && inRampage) {
 				inRampage = false;
 				this.functions.EndRampage(killcount, enemies);
-				minutes = Settings.GetValueInteger("minutes", "TIMER", 1 );
+				minutes = Settings.GetValueInteger("minutes", "TIMER", 2 );
+				gameDuration = minutes;
 				showReport = true;
 		}
 		

@@ -72,6 +72,8 @@ namespace Rampage.Tests {
 			Assert.Equal(1092.83, drawn[7].X, 2);
 			Assert.Equal(790.76, drawn[7].Y, 2);
 			Assert.Equal(845.94, drawn[8].Y, 2);
+			Tick();
+			Assert.Equal("TIME      07:58", Texts().Single(d => d.Text.StartsWith("TIME")).Text);
 			Load(1280, 1024);
 			Assert.Equal(2, minutes.GetValue(null));
 		}
@@ -98,18 +100,18 @@ namespace Rampage.Tests {
 			Assert.Equal(0f, World.PedDensity);
 			Tick();
 			Assert.Contains(player.Character.Weapons.Current, new[] { Weapon.Rifle_M4, Weapon.Rifle_AK47, Weapon.SMG_MP5, Weapon.SMG_Uzi, Weapon.Shotgun_Basic });
-			Assert.Equal("TIME      00:58", Clock());
+			Assert.Equal("TIME      02:58", Clock());
 		}
 
 		[Fact]
 		public void TheMenuShowsTheSelectedRowInRedAndClosesOnlyAfterTheSecondItOpenedIn() {
 			Press(Keys.F1);
 			Assert.StartsWith("Rampage settings menu, when done press ", Texts()[0].Text);
-			Assert.Equal(new[] { "Select your gamemode: ", "Time", "Press Add to increment the timer", "0" }, Texts().Skip(1).Select(d => d.Text));
+			Assert.Equal(new[] { "Select your gamemode: ", "Time", "Press Add to increment the timer", "2" }, Texts().Skip(1).Select(d => d.Text));
 			Assert.Equal(new[] { Color.Red, Color.Red, Color.White, Color.White }, Texts().Skip(1).Select(d => d.Color));
 			Press(Keys.NumPad2, Keys.NumPad6);
 			Assert.Equal(new[] { Color.White, Color.White, Color.Red, Color.Red }, Texts().Skip(1).Select(d => d.Color));
-			Assert.Equal("1", At(500, 150).Text);
+			Assert.Equal("3", At(500, 150).Text);
 			Press(Keys.NumPad2, Keys.NumPad6);
 			Assert.Equal("Survival", At(500, 125).Text);
 			Press(Keys.NumPad6);
@@ -124,7 +126,7 @@ namespace Rampage.Tests {
 		[Fact]
 		public void TheDurationWrapsFrom15BackTo1() {
 			Press(Keys.F1, Keys.NumPad2);
-			for (int i = 0; i < 15; i++)
+			for (int i = 2; i < 15; i++)
 				Press(Keys.NumPad6);
 			Assert.Equal("15", At(500, 150).Text);
 			Press(Keys.NumPad6);
@@ -133,18 +135,21 @@ namespace Rampage.Tests {
 
 		[Fact]
 		public void ATimedGameTakesAMinuteWhenTheSecondsReachZeroAndEndsAtOne() {
-			Press(Keys.F1, Keys.NumPad2, Keys.NumPad6, Keys.Return);
+			Press(Keys.F1, Keys.Return);
 			Tick(59);
-			Assert.Equal("TIME      01:0", Clock());
+			Assert.Equal("TIME      02:0", Clock());
 			Assert.Equal(Color.White, At(1660, 887).Color);
 			Assert.Equal("KILLS          0", Kills());
 			Assert.Equal(Color.Red, At(1660, 834).Color);
 			Tick();
-			Assert.Equal("TIME      00:57", Clock());
-			Tick(55);
+			Assert.Equal("TIME      01:59", Clock());
+			Tick(117);
 			Assert.Null(Report("Number of kills"));
 			Tick();
 			Assert.Equal("Number of kills: 0", Report("Number of kills"));
+			Press(Keys.Return, Keys.End);
+			Tick();
+			Assert.Equal("TIME      02:58", Clock());
 		}
 
 		[Fact]
