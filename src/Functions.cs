@@ -128,13 +128,13 @@ namespace Rampage
 		e.AlwaysDiesOnLowHealth = true;
 		e.RandomizeOutfit();
 		e.CowerInsteadOfFleeing = true;
-		e.Task.FightAgainst(Player.Character);
+		e.Task.GoTo(Player.Character);
 		
 		Weapon weapon = Weapon.SMG_MP5;
 		e.Weapons.FromType(weapon).Ammo = 500;
 		e.Weapons.Select(weapon);
 		
-		e.Task.GoTo(Player.Character);
+		e.Task.FightAgainst(Player.Character);
 		enemyGroup.AddMember(e);
 	}
 		

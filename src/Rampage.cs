@@ -356,11 +356,11 @@ e.Graphics.DrawRectangle(Game.Resolution.Width/2, Game.Resolution.Height/2, 400,
 				enemy.AlwaysDiesOnLowHealth = true;
 				enemy.RandomizeOutfit();
 				enemy.CowerInsteadOfFleeing = true;
-				enemy.Task.FightAgainst(Player.Character);
+				enemy.Task.GoTo(Player.Character);
 				Weapon weapon = Weapon.SMG_MP5;
 				enemy.Weapons.FromType(weapon).Ammo = 500;
 				enemy.Weapons.Select(weapon);
-				enemy.Task.GoTo(Player.Character);
+				enemy.Task.FightAgainst(Player.Character);
 			}
 			
 			// Dead enemies are removed and counted once; deleting them keeps them from being
