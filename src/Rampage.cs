@@ -27,9 +27,9 @@ public class Main : Script
 	/// HUD anchors are fractions of a 1920x1080 layout, scaled to the real resolution in the
 	/// constructor; e.g. 1730/1920 at 1280 wide gives x of about 1153.
 	/// </summary>
-	private float x = (float)1730/(float)1920;
-	private float y = (float)847/(float)1080;
-	private float y2 = (float)900/(float)1080;
+	private float x = 1730/(float)1920;
+	private float y = 847/(float)1080;
+	private float y2 = 900/(float)1080;
 	private float wordX = 1660/(float)1920;
 	private float word1Y = 887/(float)1080;
 	private float word2Y = 834/(float)1080;
@@ -37,7 +37,7 @@ public class Main : Script
 	/// Six strip positions 5 px apart to the left of the panel; each is scaled by the width minus
 	/// squareNum, so the strips line up per resolution.
 	/// </summary>
-	private float[] fadingX = { (float)1642/1920, (float)1637/(float)1920, (float)1632/(float)1920, (float)1628/(float)1920, (float)1623/(float)1920, (float)1618/(float)1920 };
+	private float[] fadingX = { 1642/(float)1920, 1637/(float)1920, 1632/(float)1920, 1628/(float)1920, 1623/(float)1920, 1618/(float)1920 };
 	private float minus = 0 ;
 	private float addWordY = 0;
 	private float moveWordOnX = 0;
@@ -110,13 +110,13 @@ public class Main : Script
 				addWordY= 20;
 				break;
 			case 960 :
-				minus = (float)10;
-				moveWordOnX = (float)11;
+				minus = 10;
+				moveWordOnX = 11;
 				squareNum = 34;
 				addWordY= 13;
 				break;
 			case 1024 :
-				minus = (float)5;
+				minus = 5;
 				squareNum = 17;
 				addWordY = 6;
 				break;
@@ -134,7 +134,7 @@ public class Main : Script
 		// case.
 		if(Game.Resolution.Width == 1280  &&  Game.Resolution.Height == 1024 ) {
 			squareNum = 34;
-			moveWordOnX = (float)16;
+			moveWordOnX = 16;
 		}
 		
 		// Each fraction is multiplied only once, here; running this again would scale an already
