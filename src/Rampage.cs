@@ -142,14 +142,12 @@ public class Main : Script
 		word1Y = word1Y * (Game.Resolution.Height + addWordY);
 		word2Y = word2Y * Game.Resolution.Height;
 		wordX = wordX * (Game.Resolution.Width - moveWordOnX);
-		int init = 1642;
 		for (int i = 0; i < 6; i++) {
 			Game.DisplayText(Convert.ToString(i));
 			fadingX[i] = fadingX[i] * (Game.Resolution.Width - squareNum);
 			
 			
 			
-			init -= 5;
 		}
 		x = x * (Game.Resolution.Width);
 		y = y * Game.Resolution.Height;
@@ -334,7 +332,7 @@ e.Graphics.DrawRectangle(Game.Resolution.Width/2, Game.Resolution.Height/2, 400,
 				Player.WantedLevel = 0;
 			
 			
-			Random rand2 = new Random();
+			Random rand = new Random();
 			
 			
 			// Spawn point is the street position nearest a random spot within 100 units of the
@@ -342,7 +340,7 @@ e.Graphics.DrawRectangle(Game.Resolution.Width/2, Game.Resolution.Height/2, 400,
 			Vector3 position = World.GetNextPositionOnStreet(Player.Character.Position.Around(100));
 			
 			// An even roll from 0..99 means about half of the ticks spawn one enemy.
-			canSpawn = ((rand2.Next(0,100) % 2) == 0);
+			canSpawn = ((rand.Next(0,100) % 2) == 0);
 			
 			if(canSpawn) {
 
