@@ -35,10 +35,10 @@ public class Main : Script
 	private float word2Y = 834/(float)1080;
 	/// <summary>
 	/// Six strip positions 5 px apart to the left of the panel; each is scaled by the width minus
-	/// squareNum, so the strips line up per resolution.
+	/// moveFadingOnX, so the strips line up per resolution.
 	/// </summary>
 	private float[] fadingX = { 1642/(float)1920, 1637/(float)1920, 1632/(float)1920, 1628/(float)1920, 1623/(float)1920, 1618/(float)1920 };
-	private float minus = 0 ;
+	private float addY2 = 0 ;
 	private float addWordY = 0;
 	private float moveWordOnX = 0;
 
@@ -48,7 +48,7 @@ public class Main : Script
 	private Color gametypeSettings = Color.White;
 	private string currentMenuItem = "GameType";
 	private string currentGameMode = "Time";
-	private int squareNum = 0;
+	private int moveFadingOnX = 0;
 	
 	
 	private bool durationMenuOpened = false;
@@ -92,48 +92,48 @@ public class Main : Script
 		switch(Game.Resolution.Height) 
 		{
 			case 600 : 
-				minus = 30;
+				addY2 = 30;
 				break;
 			case 768 :
-				minus = 20;
+				addY2 = 20;
 				addWordY = 19;
-				squareNum = 30;
+				moveFadingOnX = 30;
 				break;
 			case 720 : 
-				minus = 21;
+				addY2 = 21;
 				addWordY= 20;
-				squareNum = 30;
+				moveFadingOnX = 30;
 				break;
 			case 800 :
-				minus = 18;
-				squareNum = 34;
+				addY2 = 18;
+				moveFadingOnX = 34;
 				addWordY= 20;
 				break;
 			case 960 :
-				minus = 10;
+				addY2 = 10;
 				moveWordOnX = 11;
-				squareNum = 34;
+				moveFadingOnX = 34;
 				addWordY= 13;
 				break;
 			case 1024 :
-				minus = 5;
-				squareNum = 17;
+				addY2 = 5;
+				moveFadingOnX = 17;
 				addWordY = 6;
 				break;
 			case 900 :
-				minus = 9;
-				squareNum = 17;
+				addY2 = 9;
+				moveFadingOnX = 17;
 				addWordY = 8;
 				break;
 			case 1050 :
-				squareNum = 12;
+				moveFadingOnX = 12;
 				break;
 		}
 		
-		// Runs after the switch, so for 1280x1024 it replaces the squareNum of 17 set by the 1024
+		// Runs after the switch, so for 1280x1024 it replaces the moveFadingOnX of 17 set by the 1024
 		// case.
 		if(Game.Resolution.Width == 1280  &&  Game.Resolution.Height == 1024 ) {
-			squareNum = 34;
+			moveFadingOnX = 34;
 			moveWordOnX = 16;
 		}
 		
@@ -144,14 +144,14 @@ public class Main : Script
 		wordX = wordX * (Game.Resolution.Width - moveWordOnX);
 		for (int i = 0; i < 6; i++) {
 			Game.DisplayText(Convert.ToString(i));
-			fadingX[i] = fadingX[i] * (Game.Resolution.Width - squareNum);
+			fadingX[i] = fadingX[i] * (Game.Resolution.Width - moveFadingOnX);
 			
 			
 			
 		}
 		x = x * (Game.Resolution.Width);
 		y = y * Game.Resolution.Height;
-		y2 = y2 * (Game.Resolution.Height + minus);
+		y2 = y2 * (Game.Resolution.Height + addY2);
 		
 		
 		width = Game.Resolution.Width * 170;
